@@ -1,4 +1,3 @@
-using Assets.OffenseTD.Core.Data;
 using UnityEngine;
 
 /// <summary>

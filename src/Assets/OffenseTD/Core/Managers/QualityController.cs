@@ -412,7 +412,7 @@ namespace Assets.OffenseTD.Core.Managers
                         LightQuality[1].GetComponentInChildren<Text>().color = _textOff;
                         LightQuality[2].GetComponent<Image>().color = _buttonOff;
                         LightQuality[2].GetComponentInChildren<Text>().color = _textOff;
-                        PlayerData.Data.LightCount = 0;
+                        PlayerData.Data.LightCount = 1;
                         break;
                     case 2:
                         LightQuality[0].GetComponent<Image>().color = _buttonOff;
@@ -421,7 +421,7 @@ namespace Assets.OffenseTD.Core.Managers
                         LightQuality[1].GetComponentInChildren<Text>().color = _textOn;
                         LightQuality[2].GetComponent<Image>().color = _buttonOff;
                         LightQuality[2].GetComponentInChildren<Text>().color = _textOff;
-                        PlayerData.Data.LightCount = 1;
+                        PlayerData.Data.LightCount = 2;
                         break;
                     case 3:
                         LightQuality[0].GetComponent<Image>().color = _buttonOff;
@@ -430,7 +430,7 @@ namespace Assets.OffenseTD.Core.Managers
                         LightQuality[1].GetComponentInChildren<Text>().color = _textOff;
                         LightQuality[2].GetComponent<Image>().color = _buttonOn;
                         LightQuality[2].GetComponentInChildren<Text>().color = _textOn;
-                        PlayerData.Data.LightCount = 2;
+                        PlayerData.Data.LightCount = 3;
                         break;
                 }
             }
