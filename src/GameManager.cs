@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 
-public enum Objective { Destroy, Reach }
+public enum Objective { Destroy, Reach, Elimination, Escort }
 
 public class GameManager : MonoBehaviour
 {

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-public enum NodeType { LinkNode, IntersectionNode, EndNode }
+public enum NodeType { LinkNode, IntersectionNode, EndNode, StartNode }
 
 public class Node : MonoBehaviour
 {

@@ -1,0 +1,9 @@
+using UnityEngine.SceneManagement;
+
+public class LoadingScreenManager
+{
+    public static void LoadScene(string sceneName)
+    {
+        SceneManager.LoadScene(sceneName);
+    }
+}

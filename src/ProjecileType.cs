@@ -1,0 +1,1 @@
+public enum ProjecileType { Bullet, Missile, Laser }
