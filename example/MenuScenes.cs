@@ -164,13 +164,13 @@ namespace Example
                 c.MissionTitle = missionTitle;
                 c.MissionDescription = missionText;
                 c.Name = i == 0 ? "Lone Raider" : "Shield Wall";
-                c.ChallengeType = i == 0 ? "Destroy with one unit" : "Destroy with a shield escort";
-                c.Description = "Destroy the marked towers.";
+                c.ChallengeType = i == 0 ? "Destroy with one unit" : "Reach the landing zone";
+                c.Description = i == 0 ? "Destroy the marked towers." : "Travel to the landing zone.";
                 c.CashReward = 300 * (i + 1); c.CrystalReward = 10 * (i + 1); c.TechReward = 50 * (i + 1);
                 c.Command = i + 1;
                 c.Units = settings.Units.Take(i + 1).Select(u => new UnitSetup { StartingUnit = u, StartingHP = u.TotalHP, IsSellable = true }).ToArray();
-                c.ObjectiveNumber = 2;
-                c.Objective = "Destroy the marked towers";
+                c.ObjectiveNumber = i == 0 ? 2 : 0;
+                c.Objective = i == 0 ? "Destroy the marked towers" : "Reach the landing zone";
             }
 
             // Map raid: shift the reward between tech and cash, then raid the selected target

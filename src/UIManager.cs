@@ -613,12 +613,12 @@ public class UIManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Every UI switch is dropped while a slide, fade or resize is running, because inTransition is
-	/// still set; the click sound is not played either.
+	/// Every UI switch but the level's end (Win, Lose) is dropped while a slide, fade or resize is
+	/// running, because inTransition is still set; the click sound is not played either.
 	/// </summary>
 	public void RefreshUI(UIDisplay uiDisplaySwitch, UIEvent uiEvent, GameMode gameMode)
 	{
-		if (inTransition)
+		if (inTransition && gameMode != GameMode.Win && gameMode != GameMode.Lose)
 		{
 			return;
 		}

@@ -24,11 +24,6 @@ namespace Assets.OffenseTD.Core.Gameplay
             //The amount of prize in SetData kvp
             print(reward.reward);
 
-            //Store the collected prize
-            int savedReward = PlayerPrefs.GetInt("MY_REWARD_KEY", 0);
-            // Running total of every amount claimed, across all units.
-            savedReward += reward.reward;
-
             switch (reward.unit)
             {
                 case "Credits":
@@ -53,10 +48,9 @@ namespace Assets.OffenseTD.Core.Gameplay
                     break;
             }
 
-            // PlayerData is saved first, then the PlayerPrefs total, and both are written to disk
-            // in this call.
+            // The running total in MY_REWARD_KEY is kept by IntegrationDailyRewards when the
+            // claim is raised.
             PlayerData.Data.Save();            
-            PlayerPrefs.SetInt("MY_REWARD_KEY", savedReward);
             PlayerPrefs.Save();
         }
 

@@ -167,17 +167,14 @@ namespace Assets.OffenseTD.Core.Levels
                 PlayerCash.GameCash.SetChallengeSettings(Command, Units, this, ObjectiveNumber, Objective);
                 // CashTaken is only set when it is still 0, so a repeat start keeps the credits
                 // already moved into play. Above 500 credits exactly 500 move; at 500 or fewer
-                // every credit moves, leaving Credits at 0. With 1200 credits, 500 go into play
-                // and 700 remain.
+                // every credit moves. Credits keep them: GameManager.LevelEnd takes CashTaken back.
                 if (PlayerCash.GameCash.CashTaken == 0 && PlayerData.Data.Credits > 500)
                 {
                     PlayerCash.GameCash.CashTaken = 500;
-                    PlayerData.Data.Credits -= 500;
                 }
                 else if (PlayerCash.GameCash.CashTaken == 0 && PlayerData.Data.Credits <= 500)
                 {
                     PlayerCash.GameCash.CashTaken = PlayerData.Data.Credits;
-                    PlayerData.Data.Credits -= PlayerCash.GameCash.CashTaken;
                 }
 
                 SetRewards();

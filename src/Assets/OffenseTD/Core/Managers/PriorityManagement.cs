@@ -41,6 +41,7 @@ namespace Assets.OffenseTD.Core.Managers
             CashPriority.text = DefaultCashPriority.ToString();
             _tPrio = DefaultTechPriority;
             _cPrio = DefaultCashPriority;
+            SetRaidRewards(TargetDetails.SelectedInfo.TechToGive, TargetDetails.SelectedInfo.CreditsToGive, TargetDetails.SelectedInfo.CrystalsToGive);
         }
 
         /// <summary>
@@ -125,8 +126,7 @@ namespace Assets.OffenseTD.Core.Managers
         }
 
         /// <summary>
-        /// Uses the rewards cached by the last SetRaidRewards call; if that has never run, both
-        /// amounts are zero.
+        /// Uses the rewards cached by the last SetRaidRewards call (Start or a step).
         /// </summary>
         public void MapRaid()
         {
