@@ -52,8 +52,8 @@ namespace Assets.OffenseTD.Core.Gameplay
         {
             if(_indicator != null)
             {
-                _indicator.gameObject.SetActive(false);
                 _indicator.GetComponentInChildren<Image>().enabled = false;
+                _indicator.gameObject.SetActive(false);
             }
         }
 
