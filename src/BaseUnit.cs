@@ -592,8 +592,8 @@ public class BaseUnit : MonoBehaviour
             lastDamageTime = SPRegenDelay;
         }
 
-	    // Example: SP 5, damage 20, defenceX 2. realDamage is 10, SP becomes 0, the remainder 5 is
-	    // carried over, and HP drops by 5 / 2 = 2.5.
+	    // Example: SP 5, damage 20, defenceX 2. realDamage is 10, SP becomes 0, and the remaining 5
+	    // of real damage reaches HP.
 	    if (HasShield && SP > 0.0f)
 	    {
 	        float realDamage = damage/defenceX;
@@ -605,7 +605,7 @@ public class BaseUnit : MonoBehaviour
             if (calculatedDamage >= 0.0f)
                 return;
             else
-                damage = Mathf.Abs(calculatedDamage);
+                damage = Mathf.Abs(calculatedDamage) * defenceX;
         }
 
         HP -= damage / defenceX;

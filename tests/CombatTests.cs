@@ -117,6 +117,21 @@ namespace Tests
         }
 
         [Fact]
+        public void DefenceDividesAHitOnce_TheShieldFirstThenTheRestOnHP()
+        {
+            Start("Level1");
+            Unit rocketeer = Find<Unit>("Rocketeer");
+            rocketeer.AddModifier(new AbilityAttribute { DefenceMultiplier = 2f });
+            rocketeer.SP = 5f;
+            float hp = rocketeer.CurrentHP;
+            rocketeer.ApplyDamage(20f); // 10 after defence: 5 on the shield, 5 on HP
+            Assert.Equal(0f, rocketeer.CurrentSP);
+            Assert.Equal(hp - 5f, rocketeer.CurrentHP, 3);
+            rocketeer.ApplyDamage(20f);
+            Assert.Equal(hp - 15f, rocketeer.CurrentHP, 3);
+        }
+
+        [Fact]
         public void MusicChanger_OptionalObjective_DefenceGridShutDown_DamageControl()
         {
             Start("Level1");

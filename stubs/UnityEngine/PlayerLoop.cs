@@ -329,7 +329,7 @@ namespace UnityEngine
             fixedLeft = 0;
             Time.Defaults();
             Input.Defaults();
-            Screen.SetResolution(800, 450, false);
+            Screen.SetResolution(1280, 720, false);
             EventSystems.EventSystem.current = null;
             Physics.Clear();
             LayerMask.Defaults();
