@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -117,17 +116,6 @@ namespace Example
         public static Material Material(string name = "Material")
         {
             return new Material(Shader.Find("Standard")) { name = name };
-        }
-
-        // Sets a serialized field by name (public or private), as a scene file would.
-        public static T Set<T>(T target, string field, object value)
-        {
-            Type t = target.GetType();
-            FieldInfo f = null;
-            while (t != null && (f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)) == null) t = t.BaseType;
-            if (f == null) throw new ArgumentException(target.GetType().Name + " has no field " + field);
-            f.SetValue(target, value);
-            return target;
         }
 
         public static GameObject Layer(GameObject go, int layer, bool children = true)
