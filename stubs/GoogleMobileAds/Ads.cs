@@ -34,9 +34,7 @@ namespace GoogleMobileAds.Api
     public class AdSize
     {
         public static readonly AdSize SmartBanner = new AdSize(-1, -1);
-        public int Width { get; private set; }
-        public int Height { get; private set; }
-        public AdSize(int width, int height) { Width = width; Height = height; }
+        public AdSize(int width, int height) { }
     }
 
     public class AdRequest
@@ -49,7 +47,7 @@ namespace GoogleMobileAds.Api
 
     public class AdFailedToLoadEventArgs : EventArgs
     {
-        public string Message { get; set; }
+        public string Message { get; }
     }
 
     public class Reward : EventArgs
@@ -89,8 +87,7 @@ namespace GoogleMobileAds.Api
 
     public class InterstitialAd
     {
-        public event EventHandler<EventArgs> OnAdLoaded, OnAdOpening, OnAdClosed, OnAdLeavingApplication;
-        public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
+        public event EventHandler<EventArgs> OnAdLoaded, OnAdOpening, OnAdClosed;
 
         public string AdUnitId { get; private set; }
         bool loaded, destroyed;

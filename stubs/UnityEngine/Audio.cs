@@ -20,9 +20,9 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
-        public bool loop, mute;
+        public bool loop;
         public bool playOnAwake = true;
-        public float volume = 1f, pitch = 1f, spatialBlend;
+        public float spatialBlend;
         public AudioMixerGroup outputAudioMixerGroup;
         bool playing;
 
@@ -54,8 +54,5 @@ namespace UnityEngine.Audio
         public bool GetFloat(string name, out float value) { return values.TryGetValue(name, out value); }
     }
 
-    public class AudioMixerGroup : Object
-    {
-        public AudioMixer audioMixer;
-    }
+    public class AudioMixerGroup : Object { }
 }

@@ -68,7 +68,6 @@ namespace UnityEngine.EventSystems
     {
         static EventSystem current_;
         public static EventSystem current { get { return current_ ?? (current_ = new EventSystem()); } set { current_ = value; } }
-        public bool IsPointerOverGameObject() { return Input.overUI; }
         public bool IsPointerOverGameObject(int pointerId) { return Input.overUI; }
     }
 }

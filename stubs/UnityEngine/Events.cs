@@ -30,12 +30,7 @@ namespace UnityEngine.Events
             persistentCalls.Add(new PersistentCall { target = target, methodName = methodName, argument = argument });
         }
 
-        public int GetPersistentEventCount() { return persistentCalls == null ? 0 : persistentCalls.Count; }
-
-        public void RemoveAllListeners() { runtimeCalls = null; }
-
         protected void Add(Delegate d) { (runtimeCalls ??= new List<Delegate>()).Add(d); }
-        protected void Remove(Delegate d) { if (runtimeCalls != null) runtimeCalls.Remove(d); }
 
         // Persistent calls first, then the runtime ones (a copy, so a listener may change the list).
         protected void InvokeAll(bool hasValue, object value)
@@ -98,7 +93,6 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) { Add(call); }
-        public void RemoveListener(UnityAction call) { Remove(call); }
         public void Invoke() { InvokeAll(false, null); }
         protected override void RunListener(Delegate d, object value) { ((UnityAction)d)(); }
     }
@@ -106,8 +100,6 @@ namespace UnityEngine.Events
     [Serializable]
     public class UnityEvent<T0> : UnityEventBase
     {
-        public void AddListener(UnityAction<T0> call) { Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { Remove(call); }
         public void Invoke(T0 arg0) { InvokeAll(true, arg0); }
         protected override void RunListener(Delegate d, object value) { ((UnityAction<T0>)d)((T0)value); }
     }

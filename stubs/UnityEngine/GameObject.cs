@@ -117,7 +117,6 @@ namespace UnityEngine
         [NonSerialized] internal GameObject _go;
         public GameObject gameObject { get { return _go; } }
         public Transform transform { get { return _go._t; } }
-        public string tag { get { return _go.tag; } set { _go.tag = value; } }
         public T GetComponent<T>() { return _go.GetComponent<T>(); }
         public T GetComponentInChildren<T>() { return _go.GetComponentInChildren<T>(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return _go.GetComponentsInChildren<T>(includeInactive); }

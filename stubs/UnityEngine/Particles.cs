@@ -12,7 +12,7 @@ namespace UnityEngine
         {
             readonly ParticleSystem system;
             internal MainModule(ParticleSystem system) { this.system = system; }
-            public float duration { get { return system.m_Duration; } set { system.m_Duration = value; } }
+            public float duration { get { return system.m_Duration; } }
         }
 
         public struct EmissionModule

@@ -20,7 +20,7 @@ namespace UnityEngine
             names[0] = "Default"; names[1] = "TransparentFX"; names[2] = "Ignore Raycast"; names[4] = "Water"; names[5] = "UI"; names[12] = "Unit";
         }
 
-        public int value { get { return mask; } set { mask = value; } }
+        public int value { get { return mask; } }
         public static implicit operator int(LayerMask m) { return m.mask; }
         public static implicit operator LayerMask(int v) { return new LayerMask { mask = v }; }
         public static int NameToLayer(string layerName) { return string.IsNullOrEmpty(layerName) ? -1 : Array.IndexOf(names, layerName); }
@@ -30,7 +30,7 @@ namespace UnityEngine
     {
         public Vector3 center, extents;
         public Bounds(Vector3 center, Vector3 size) { this.center = center; extents = size * 0.5f; }
-        public Vector3 size { get { return extents * 2f; } set { extents = value * 0.5f; } }
+        public Vector3 size { get { return extents * 2f; } }
         public Vector3 min { get { return center - extents; } }
         public Vector3 max { get { return center + extents; } }
 
@@ -52,7 +52,6 @@ namespace UnityEngine
         internal Collider hit;
         public Vector3 point;
         public float distance;
-        public Collider collider { get { return hit; } }
         public Transform transform { get { return hit is null ? null : hit.transform; } }
     }
 

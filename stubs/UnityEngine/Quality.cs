@@ -2,7 +2,7 @@
 namespace UnityEngine
 {
     public enum ShadowQuality { Disable, HardOnly, All }
-    public enum ShadowResolution { Low, Medium, High, VeryHigh }
+    public enum ShadowResolution { Low, Medium, High }
 
     public static class QualitySettings
     {

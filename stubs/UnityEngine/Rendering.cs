@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum LightShadows { None, Hard, Soft }
+    public enum LightShadows { None, Hard }
 
     public class Shader : Object
     {
@@ -23,10 +23,8 @@ namespace UnityEngine
     public class Material : Object
     {
         public Shader shader;
-        public Color color = Color.white;
 
         public Material(Shader shader) { this.shader = shader; }
-        public Material(Material source) { name = source.name; shader = source.shader; color = source.color; }
     }
 
     public class Mesh : Object
@@ -41,21 +39,6 @@ namespace UnityEngine
         {
             vertices = new Vector3[0]; normals = new Vector3[0]; triangles = new int[0]; uv = new Vector2[0];
             bounds = new Bounds(Vector3.zero, Vector3.zero);
-        }
-
-        public void RecalculateBounds() { bounds = Encapsulate(vertices, v => v); }
-
-        // Each vertex gets the normalised sum of the face normals of the triangles using it.
-        public void RecalculateNormals()
-        {
-            normals = new Vector3[vertices.Length];
-            for (int i = 0; i + 2 < triangles.Length; i += 3)
-            {
-                int a = triangles[i], b = triangles[i + 1], c = triangles[i + 2];
-                Vector3 n = Vector3.Cross(vertices[b] - vertices[a], vertices[c] - vertices[a]);
-                normals[a] += n; normals[b] += n; normals[c] += n;
-            }
-            for (int i = 0; i < normals.Length; i++) normals[i] = normals[i].normalized;
         }
 
         // The axis-aligned box around the points (mapped by f); zero-sized at f(0) when there are none.
@@ -76,25 +59,12 @@ namespace UnityEngine
     public class MeshFilter : Component
     {
         public Mesh sharedMesh;
-        public Mesh mesh { get { return sharedMesh; } set { sharedMesh = value; } }
     }
 
     public class Renderer : Component
     {
-        public bool enabled = true;
         public Material sharedMaterial;
-        bool instanced;
-
-        // The first read makes the renderer's own copy of its material, as the engine does.
-        public Material material
-        {
-            get
-            {
-                if (!instanced && sharedMaterial != null) { sharedMaterial = new Material(sharedMaterial); instanced = true; }
-                return sharedMaterial;
-            }
-            set { sharedMaterial = value; instanced = true; }
-        }
+        public Material material { get { return sharedMaterial; } set { sharedMaterial = value; } }
 
         // World box of the mesh in this object's MeshFilter; a point at the object without one.
         public Bounds bounds
@@ -114,14 +84,7 @@ namespace UnityEngine
     {
         public Color startColor = Color.white, endColor = Color.white;
         Vector3[] positions = new Vector3[2];
-
-        public int positionCount
-        {
-            get { return positions.Length; }
-            set { System.Array.Resize(ref positions, value); }
-        }
         public void SetPosition(int index, Vector3 position) { positions[index] = position; }
-        public Vector3 GetPosition(int index) { return positions[index]; }
     }
 
     public class TrailRenderer : Renderer

@@ -35,7 +35,7 @@ namespace UnityEngine
         }
 
         public Vector3 lossyScale { get { return _parent is null ? ls : Mul(_parent.lossyScale, ls); } }
-        public Vector3 localEulerAngles { get { return lr.eulerAngles; } set { lr = Quaternion.Euler(value); } }
+        public Vector3 localEulerAngles { get { return lr.eulerAngles; } }
         public Vector3 forward { get { return rotation * Vector3.forward; } }
 
         public Transform parent { get { return _parent; } set { SetParent(value, true); } }
@@ -89,8 +89,6 @@ namespace UnityEngine
             if (relativeTo == Space.Self) lr = lr * q;
             else rotation = q * rotation;
         }
-
-        public void LookAt(Transform target) { LookAt(target.position); }
 
         public void LookAt(Vector3 worldPosition)
         {
