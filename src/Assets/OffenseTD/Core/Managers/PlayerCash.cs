@@ -38,7 +38,7 @@ namespace Assets.OffenseTD.Core.Managers
                 DontDestroyOnLoad(gameObject);
                 GameCash = this;
             }
-            else if (GameCash != null)
+            else
             {
                 Destroy(gameObject);
             }
