@@ -135,7 +135,7 @@ namespace Tests
             Assert.Contains("Credits: 1234", Do("show"));
         }
 
-        // M10: a file holding another type is refused and loading fails with that error; the data keeps its start values.
+        // M10: a file holding another type is refused and loading fails with that error; the data keeps its start values, and the next save replaces the file.
         [Fact]
         public void APlayerDataFileOfAnotherTypeIsRefused()
         {
@@ -148,6 +148,12 @@ namespace Tests
             Session.Execute("frames 5");
             Assert.Contains(EngineHost.Errors, e => e.Contains("Unexpected type in save data"));
             Assert.Equal(1000, PlayerData.Data.Credits);
+
+            // The refused file is closed again: the video's credits are saved over it and the next start loads them.
+            foreach (string line in new[] { "click LoadCashVideo", "click WatchCashVideo", "frames 1" }) Session.Execute(line);
+            Assert.All(EngineHost.Errors, e => Assert.Contains("Unexpected type in save data", e));
+            Start("MainMenu");
+            Assert.Equal(1100, PlayerData.Data.Credits);
         }
 
         // M11: a level button of the menu loads the level as a mission (objective dialogue, menu music replaced).

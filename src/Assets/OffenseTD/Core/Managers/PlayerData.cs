@@ -118,7 +118,7 @@ namespace Assets.OffenseTD.Core.Managers
         /// <summary>
         /// Does nothing when no save file exists, leaving the values set in the inspector as the
         /// starting state. A corrupt file or a disallowed type throws out of Deserialize before any
-        /// field is assigned.
+        /// field is assigned; the file is closed either way, so the next Save can replace it.
         /// </summary>
         public void Load()
         {
@@ -128,8 +128,9 @@ namespace Assets.OffenseTD.Core.Managers
                 // Restricts deserialization to the types the save format uses; see SaveDataBinder.
                 bf.Binder = new SaveDataBinder();
                 FileStream file = File.Open(Application.persistentDataPath + "/OffenseTD.dat", FileMode.Open);
-                GameData data = (GameData)bf.Deserialize(file);
-                file.Close();
+                GameData data;
+                try { data = (GameData)bf.Deserialize(file); }
+                finally { file.Close(); }
                 OverallScore = data.OverallScore;
                 CurrentUnlockedLevel = data.CurrentUnlockedLevel;
                 Credits = data.Credits;
