@@ -137,6 +137,9 @@ namespace Tests
             Assert.Contains("Credits: 1100", Do("click LoadCashVideo", "click WatchCashVideo", "frames 1", "show"));
             Assert.Contains("Crystals: 30", Do("click LoadCrystalVideo", "click WatchCrystalVideo", "frames 1", "show"));
             Assert.Equal(new[] { "reward-credits", "reward-crystals" }, AdConsole.Shown);
+            // back from a level, a video still pays once
+            Do("click Level1", "frames 30", "click Options", "frames 30", "click Menu", "frames 5");
+            Assert.Contains("Credits: 1200", Do("click LoadCashVideo", "click WatchCashVideo", "frames 1", "show"));
 
             // ads removed (saved in the player data): no banner is made
             PlayerData.Data.AdsRemoved = true;

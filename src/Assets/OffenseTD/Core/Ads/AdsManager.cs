@@ -50,13 +50,26 @@ namespace Assets.OffenseTD.Core.Ads
         /// <summary>
         /// Both reward fields hold the same RewardBasedVideoAd.Instance, so the handlers are hooked
         /// once for both. Hooking them twice would run OnAdRewarded twice and grant the reward
-        /// twice.
+        /// twice; the instance outlives this component, so OnDestroy unhooks them again.
         /// </summary>
         private bool _rewardEventsHooked;
 
         private void Awake()
         {
             Instance = this;
+        }
+
+        private void OnDestroy()
+        {
+            if (!_rewardEventsHooked) { return; }
+            RewardBasedVideoAd reward = RewardBasedVideoAd.Instance;
+            reward.OnAdLoaded -= HandleRewardBasedVideoLoaded;
+            reward.OnAdFailedToLoad -= HandleRewardBasedVideoFailedToLoad;
+            reward.OnAdOpening -= HandleRewardBasedVideoOpened;
+            reward.OnAdStarted -= HandleRewardBasedVideoStarted;
+            reward.OnAdRewarded -= HandleRewardBasedVideoRewarded;
+            reward.OnAdClosed -= HandleRewardBasedVideoClosed;
+            reward.OnAdLeavingApplication -= HandleRewardBasedVideoLeftApplication;
         }
 
         private void Start()
