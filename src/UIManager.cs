@@ -987,8 +987,7 @@ public class UIManager : MonoBehaviour
 		
 		if(PlayerCash.GameCash.Mission)
 		{
-			// Only the mission path gets the end sell value, at 80%. finalCredits then adds 85% of
-			// that, so the net is about 68%: with EndSell 100, sellValue is 80 and 68 is added.
+			// Only the mission path gets the end sell value, at 80%, as GameManager.MissionTrue pays it.
 			sellValue = (int)(gameManager.EndSell * 0.8f);
 		}
 
@@ -1004,17 +1003,16 @@ public class UIManager : MonoBehaviour
 			{
 				if (relativeScore >= 1f)
 				{
-					// Each frame advances transition three times, once for each of credits,
-					// crystals and tech, so the count takes about a third of a second. Credits
-					// count toward the full reward at gold, half at silver and a quarter at
-					// bronze, using integer division.
+					// Each frame advances transition once, for credits, crystals and tech
+					// together, so the count takes about a second. Credits count toward the full
+					// reward at gold, half at silver and a quarter at bronze, using integer division.
 					creditText = (int)Mathf.Lerp(0, gameManager.CreditReward, transition += 1f * Time.deltaTime);
 					resultScreenUI.AltText[2].text = string.Format("{0} + {1}", remainingCredits, creditText.ToString());
 
-					crystalText = (int)Mathf.Lerp(0, gameManager.GetCrystal(), transition += 1f * Time.deltaTime);
+					crystalText = (int)Mathf.Lerp(0, gameManager.GetCrystal(), transition);
 					resultScreenUI.AltText[3].text = string.Format("{0}", crystalText.ToString());
 
-					techText = (int)Mathf.Lerp(0, gameManager.GetTech(), transition += 1f * Time.deltaTime);
+					techText = (int)Mathf.Lerp(0, gameManager.GetTech(), transition);
 					resultScreenUI.AltText[4].text = string.Format("{0}", techText.ToString());
 				}
 				else if (relativeScore >= 0.5f)
@@ -1022,10 +1020,10 @@ public class UIManager : MonoBehaviour
 					creditText = (int)Mathf.Lerp(0, gameManager.CreditReward / 2, transition += 1f * Time.deltaTime);
 					resultScreenUI.AltText[2].text = string.Format("{0} + {1}", remainingCredits, creditText.ToString());
 
-					crystalText = (int)Mathf.Lerp(0, gameManager.GetCrystal() / 2, transition += 1f * Time.deltaTime);
+					crystalText = (int)Mathf.Lerp(0, gameManager.GetCrystal() / 2, transition);
 					resultScreenUI.AltText[3].text = string.Format("{0}", crystalText.ToString());
 
-					techText = (int)Mathf.Lerp(0, gameManager.GetTech() / 2, transition += 1f * Time.deltaTime);
+					techText = (int)Mathf.Lerp(0, gameManager.GetTech() / 2, transition);
 					resultScreenUI.AltText[4].text = string.Format("{0}", techText.ToString());
 				}
 				else
@@ -1033,10 +1031,10 @@ public class UIManager : MonoBehaviour
 					creditText = (int)Mathf.Lerp(0, gameManager.CreditReward / 4, transition += 1f * Time.deltaTime);
 					resultScreenUI.AltText[2].text = string.Format("{0} + {1}", remainingCredits, creditText.ToString());
 
-					crystalText = (int)Mathf.Lerp(0, gameManager.GetCrystal() / 4, transition += 1f * Time.deltaTime);
+					crystalText = (int)Mathf.Lerp(0, gameManager.GetCrystal() / 4, transition);
 					resultScreenUI.AltText[3].text = string.Format("{0}", crystalText.ToString());
 
-					techText = (int)Mathf.Lerp(0, gameManager.GetTech() / 4, transition += 1f * Time.deltaTime);
+					techText = (int)Mathf.Lerp(0, gameManager.GetTech() / 4, transition);
 					resultScreenUI.AltText[4].text = string.Format("{0}", techText.ToString());
 				}
 
@@ -1049,7 +1047,7 @@ public class UIManager : MonoBehaviour
 		}
 
 		int intermediate = remainingCredits + creditText;
-		int finalCredits = intermediate + (int)(sellValue * 0.85f);
+		int finalCredits = intermediate + sellValue;
 		int finalCrystals = crystalText;
 		int finalTech = techText;
 

@@ -67,10 +67,10 @@ namespace Tests
             Assert.Equal("Level Completed", Label("ResultTitle"));
             Assert.Equal(gm.Score.ToString(), Label("ResultScore"));
             Assert.Equal(cut == 1 ? "GOLD" : cut == 2 ? "SILVER" : "BRONZE", Label("ResultRank"));
-            // The counts end near the rewards (the count-up stops a step short, credits add 85 % of the units' 80 %).
-            Assert.InRange(int.Parse(Label("ResultCrystals")), gm.GetCrystal() / cut - 1, gm.GetCrystal() / cut);
-            Assert.InRange(int.Parse(Label("ResultTech")), gm.GetTech() / cut - 1, gm.GetTech() / cut);
-            Assert.InRange(int.Parse(Label("ResultCredits")), gm.GetCash() + gm.CreditReward / cut * 9 / 10, PlayerData.Data.Credits - 1000);
+            // The counts end at what was paid.
+            Assert.Equal(gm.GetCrystal() / cut, int.Parse(Label("ResultCrystals")));
+            Assert.Equal(gm.GetTech() / cut, int.Parse(Label("ResultTech")));
+            Assert.Equal(PlayerData.Data.Credits - 1000, int.Parse(Label("ResultCredits")));
         }
 
         [Fact]
