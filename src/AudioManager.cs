@@ -20,7 +20,7 @@ public class AudioManager : MonoBehaviour
         instance = this;
     }
     /// <summary>
-    /// Null checks let this run again without recreating the 2D and explosion sources; music
+    /// Null checks let this run again without recreating the 2D, 3D and explosion sources; music
     /// restarts only for a different clip.
     /// </summary>
     public void Initialize(AudioClip backgroundAudio)
@@ -36,7 +36,7 @@ public class AudioManager : MonoBehaviour
             aSoruce2D.spatialBlend = 0.0f; // 2d
         }
 
-        if (AudioSourceSFX==null)
+        if (AudioSourceSFX==null && _3dTransform == null)
         {
             _3dTransform = new GameObject("Audio Source 3D").transform;
             _3dTransform.transform.parent = this.transform;
@@ -65,7 +65,7 @@ public class AudioManager : MonoBehaviour
         }
 
         // The name check keeps a second looping music source from being made when one already
-        // exists in the scene.
+        // exists in the scene; that one is played instead.
         if (_backgroundMusicTransform == null && GameObject.Find("Background Audio Source") == null)
         {
             _backgroundMusicTransform = new GameObject("Background Audio Source").transform;
@@ -74,6 +74,11 @@ public class AudioManager : MonoBehaviour
             aSoruceBackground.outputAudioMixerGroup = MixGroupMusic;
             aSoruceBackground.spatialBlend = 0.0f; // 2d
             aSoruceBackground.loop = true;
+        }
+        else if (_backgroundMusicTransform == null)
+        {
+            _backgroundMusicTransform = GameObject.Find("Background Audio Source").transform;
+            aSoruceBackground = _backgroundMusicTransform.GetComponent<AudioSource>();
         }
 
         if (backgroundAudio != null && aSoruceBackground.clip != backgroundAudio)

@@ -1179,9 +1179,11 @@ public class UIManager : MonoBehaviour
 			canvasGroup.gameObject.SetActive(false);
 		}
 
-		// This clears inTransition even when this fade never set it, so a non-blocking fade can
-		// end another routine's block early.
-		inTransition = false;
+		// Only a fade that set the block clears it, so a non-blocking fade ends no other block.
+		if (blockUIEvent)
+		{
+			inTransition = false;
+		}
 	}
 
 	public void Animate(Button button, Transform rectT, float sizeMultiplier, float scaleSpeed, UIEvent uiEvent, Transform selectedUIElement = null)
@@ -1706,9 +1708,8 @@ public class UIManager : MonoBehaviour
             {
                 shopDetail.AltText[2].text = string.Format("{0} Crystals", unit.UnitCrystalPrice.ToString());
             }
-            // After unlocking, the button is enabled against the credit balance even when the unit
-            // is priced in crystals.
-            if (PlayerData.Data.Credits >= unit.UnitPrice)
+            // After unlocking, the button is enabled against the balance the unit is priced in.
+            if (unit.CreditPriced ? PlayerData.Data.Credits >= unit.UnitPrice : PlayerData.Data.Crystals >= unit.UnitCrystalPrice)
             {
                 ShopR.GetComponent<StandardUI>().AltButtons[0].interactable = true;
             }

@@ -135,11 +135,13 @@ namespace Tests
             Assert.False(shop.IsVisible);
 
             Assert.Contains("Credits: 1100", Do("click LoadCashVideo", "click WatchCashVideo", "frames 1", "show"));
+            // the next cash video is loaded by itself after one is watched
+            Assert.Contains("Credits: 1200", Do("click WatchCashVideo", "frames 1", "show"));
             Assert.Contains("Crystals: 30", Do("click LoadCrystalVideo", "click WatchCrystalVideo", "frames 1", "show"));
-            Assert.Equal(new[] { "reward-credits", "reward-crystals" }, AdConsole.Shown);
+            Assert.Equal(new[] { "reward-credits", "reward-credits", "reward-crystals" }, AdConsole.Shown);
             // back from a level, a video still pays once
             Do("click Level1", "frames 30", "click Options", "frames 30", "click Menu", "frames 5");
-            Assert.Contains("Credits: 1200", Do("click LoadCashVideo", "click WatchCashVideo", "frames 1", "show"));
+            Assert.Contains("Credits: 1300", Do("click LoadCashVideo", "click WatchCashVideo", "frames 1", "show"));
 
             // ads removed (saved in the player data): no banner is made
             PlayerData.Data.AdsRemoved = true;
@@ -171,9 +173,11 @@ namespace Tests
             Assert.Equal(3, QualitySettings.pixelLightCount);
             Assert.True(Example.Assets.Profile.colorGrading.enabled);
 
-            // next run: the saved custom level and its choices are read back and highlighted, the light count kept (1 to 3)
+            // next run: the saved custom level and its choices are read back, applied and highlighted, the light count kept (1 to 3)
             Start("MainMenu");
             string again = Do("show");
+            Assert.Equal(new object[] { 1, 8, ShadowQuality.HardOnly, ShadowResolution.High, 3 }, new object[] { QualitySettings.masterTextureLimit,
+                QualitySettings.antiAliasing, QualitySettings.shadows, QualitySettings.shadowResolution, QualitySettings.pixelLightCount });
             foreach (string chosen in new[] { "Texture1 \"Half\"", "AA3 \"AA 8x\"", "Shadows1 \"Shadows On\"", "ShadowRes2 \"Shadow High\"", "Lights2 \"3 Lights\"", "Grading1 \"Grading On\"" })
                 Assert.Contains(chosen + " [on] " + On, again);
             Assert.Contains("Lights1 \"2 Lights\" [on] " + Off, again);
@@ -186,6 +190,17 @@ namespace Tests
             Assert.Equal(4, QualitySettings.GetQualityLevel());
             Assert.Equal(3, PlayerData.Data.LightCount);
             Assert.True(Example.Assets.Profile.colorGrading.enabled);
+
+            // presets 2 and 3 stay in a level, with their shadows: hard to 30 units, all to 50
+            foreach (int level in new[] { 2, 3 })
+            {
+                PlayerData.Data.QualityLevel = level;
+                PlayerData.Data.Save();
+                Start("Level1");
+                Assert.Equal(level, QualitySettings.GetQualityLevel());
+                Assert.Equal(level == 2 ? ShadowQuality.HardOnly : ShadowQuality.All, QualitySettings.shadows);
+                Assert.Equal(level == 2 ? 30f : 50f, QualitySettings.shadowDistance);
+            }
         }
     }
 }

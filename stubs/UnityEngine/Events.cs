@@ -31,6 +31,8 @@ namespace UnityEngine.Events
         }
 
         protected void Add(Delegate d) { (runtimeCalls ??= new List<Delegate>()).Add(d); }
+        // Removes the runtime listeners; the persistent ones stay.
+        public void RemoveAllListeners() { runtimeCalls?.Clear(); }
 
         // Persistent calls first, then the runtime ones (a copy, so a listener may change the list).
         protected void InvokeAll(bool hasValue, object value)

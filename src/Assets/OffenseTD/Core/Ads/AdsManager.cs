@@ -53,6 +53,10 @@ namespace Assets.OffenseTD.Core.Ads
         /// twice; the instance outlives this component, so OnDestroy unhooks them again.
         /// </summary>
         private bool _rewardEventsHooked;
+        /// <summary>
+        /// Which video was shown last, so the same ad unit is loaded again after it.
+        /// </summary>
+        private bool _crystalShown;
 
         private void Awake()
         {
@@ -169,7 +173,7 @@ namespace Assets.OffenseTD.Core.Ads
         public void ShowCashVideo()
         {
             // If no video has loaded yet, the request is ignored and nothing is shown.
-            if (_cashReward.IsLoaded()) { _cashReward.Show(); }
+            if (_cashReward.IsLoaded()) { _crystalShown = false; _cashReward.Show(); }
         }
 
         public void InitializeCrystalVideo()
@@ -195,7 +199,7 @@ namespace Assets.OffenseTD.Core.Ads
 
         public void ShowCrystalVideo()
         {
-            if (_crystalReward.IsLoaded()) { _crystalReward.Show(); }
+            if (_crystalReward.IsLoaded()) { _crystalShown = true; _crystalReward.Show(); }
         }
         #endregion
 
@@ -207,7 +211,7 @@ namespace Assets.OffenseTD.Core.Ads
         public void GpDisplay()
         {
             // Display and Hide only toggle an existing banner; they never create one, and they do
-            // nothing before ShowBanner or ShowShopBanner.
+            // nothing before ShowBanner or ShowShopBanner. With ads removed, a banner is still hidden.
             if (_gpBannerView != null)
             {
                 if (!PlayerData.Data.AdsRemoved) { _gpBannerView.Show(); }
@@ -226,7 +230,7 @@ namespace Assets.OffenseTD.Core.Ads
         {
             if (_shopBannerView != null)
             {
-                if (!PlayerData.Data.AdsRemoved) { _shopBannerView.Hide(); }
+                _shopBannerView.Hide();
             }
         }
 
@@ -234,7 +238,7 @@ namespace Assets.OffenseTD.Core.Ads
         {
             if (_gpBannerView != null)
             {
-                if (!PlayerData.Data.AdsRemoved) { _gpBannerView.Hide(); }
+                _gpBannerView.Hide();
             }
         }
 
@@ -292,9 +296,8 @@ namespace Assets.OffenseTD.Core.Ads
         private void HandleRewardBasedVideoClosed(object sender, EventArgs args)
         {
             MonoBehaviour.print("Reward video has been closed");
-            //Init another video, updated from last time
-            InitializeCashVideo();
-            InitializeCrystalVideo();
+            //Init another video of the kind just shown; both kinds share one object
+            if (_crystalShown) { InitializeCrystalVideo(); } else { InitializeCashVideo(); }
         }
 
         private void HandleRewardBasedVideoRewarded(object sender, Reward args)
@@ -308,8 +311,7 @@ namespace Assets.OffenseTD.Core.Ads
             if (type == "Credits") { PlayerData.Data.Credits += (int)amount; }
             else if (type == "Crystals") { PlayerData.Data.Crystals += (int)amount; }
 
-            InitializeCashVideo();
-            InitializeCrystalVideo();
+            if (_crystalShown) { InitializeCrystalVideo(); } else { InitializeCashVideo(); }
             // Needs a LevelSelectUI on the UIManager.instance GameObject to refresh the resource
             // counters.
             LevelSelectUI reference = UIManager.instance.gameObject.GetComponent<LevelSelectUI>();

@@ -152,16 +152,15 @@ namespace Assets.OffenseTD.Core.Levels
             // Registers this entry as the challenge for the upcoming play session before the
             // button can be clicked.
             PlayerCash.GameCash.ChallengeInfo = this;
-            // A listener is added on every selection and none is removed, so selecting entries
-            // several times leaves several LevelLoader handlers on the shared start button, and
-            // one click runs each of them.
+            // The shared start button keeps only the handler of the entry selected last.
+            ChallegeStarter.onClick.RemoveAllListeners();
             ChallegeStarter.onClick.AddListener(LevelLoader);
         }
 
         private void LevelLoader()
         {
             // With no Level set, a click does nothing, so no credits move and no rewards are set.
-            if (Level != null)
+            if (!string.IsNullOrEmpty(Level))
             {
                 PlayerCash.GameCash.Mission = false;
                 PlayerCash.GameCash.SetChallengeSettings(Command, Units, this, ObjectiveNumber, Objective);

@@ -111,8 +111,8 @@ namespace Assets.OffenseTD.Core.Managers
 
             data.FirstSpecial = FirstSpecial;
 
-            bf.Serialize(file, data);
-            file.Close();
+            try { bf.Serialize(file, data); }
+            finally { file.Close(); }
         }
 
         /// <summary>

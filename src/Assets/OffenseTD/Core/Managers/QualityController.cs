@@ -104,13 +104,19 @@ namespace Assets.OffenseTD.Core.Managers
                 {
                     _customLevels = true;
                 }
+                // Levels 3 and 2 keep their preset and only get their shadows: all to 50 units, and
+                // hard to 30.
                 else if (QualitySettings.GetQualityLevel() == 3)
                 {
-                    ChangeShadowLevel(2);
+                    QualitySettings.shadows = UnityEngine.ShadowQuality.All;
+                    _shadowDistance = 50;
+                    QualitySettings.shadowDistance = _shadowDistance;
                 }
                 else if (QualitySettings.GetQualityLevel() == 2)
                 {
-                    ChangeShadowLevel(1);
+                    QualitySettings.shadows = UnityEngine.ShadowQuality.HardOnly;
+                    _shadowDistance = 30;
+                    QualitySettings.shadowDistance = _shadowDistance;
                 }
 
                 SoftColorGradingInit();
@@ -164,13 +170,14 @@ namespace Assets.OffenseTD.Core.Managers
         #region INITIALIZATION METHODS
 
         /// <summary>
-        /// At level 4 the saved limit is used; otherwise the active preset's limit.
+        /// At level 4 the saved limit is applied; otherwise the active preset's limit.
         /// </summary>
         private void InitializeTextureLevel()
         {
             if (_customLevels)
             {
                 _textureLevel = PlayerData.Data.TextureLimit;
+                QualitySettings.masterTextureLimit = _textureLevel;
             }
             else
             {
@@ -213,13 +220,14 @@ namespace Assets.OffenseTD.Core.Managers
         }
 
         /// <summary>
-        /// At level 4 the saved sample count is used; otherwise the preset's.
+        /// At level 4 the saved sample count is applied; otherwise the preset's.
         /// </summary>
         private void InitializeAALevel()
         {
             if (_customLevels)
             {
                 _aaLevel = PlayerData.Data.AaLevel;
+                QualitySettings.antiAliasing = _aaLevel;
             }
             else
             {
@@ -284,6 +292,7 @@ namespace Assets.OffenseTD.Core.Managers
             if (_customLevels)
             {
                 _shadows = PlayerData.Data.Shadows;
+                QualitySettings.shadows = _shadows;
             }
             else
             {
@@ -336,13 +345,14 @@ namespace Assets.OffenseTD.Core.Managers
         }
 
         /// <summary>
-        /// At level 4 the saved resolution is used; otherwise the preset's.
+        /// At level 4 the saved resolution is applied; otherwise the preset's.
         /// </summary>
         private void InitializeShadowResolution()
         {
             if (_customLevels)
             {
                 _shadowRes = PlayerData.Data.ShadowRes;
+                QualitySettings.shadowResolution = _shadowRes;
             }
             else
             {
@@ -387,13 +397,14 @@ namespace Assets.OffenseTD.Core.Managers
         }
 
         /// <summary>
-        /// At level 4 the saved count is used; otherwise the preset's pixel light count.
+        /// At level 4 the saved count is applied; otherwise the preset's pixel light count.
         /// </summary>
         private void InitializeLightCount()
         {
             if (_customLevels)
             {
                 _lightCount = PlayerData.Data.LightCount;
+                QualitySettings.pixelLightCount = _lightCount;
             }
             else
             {
