@@ -165,7 +165,7 @@ public class BaseUnit : MonoBehaviour
             // 100 HP is unhealthy and 31 is healthy.
             float normalized = CurrentHP / TotalHP;
             unitStat.PrimarySlider.value = normalized;
-            if (normalized > 0.3)
+            if (normalized > 0.3f)
                 unitStat.PrimaryImage.color = UIManager.instance.HealthyColor;
             else
                 unitStat.PrimaryImage.color = UIManager.instance.UnHealthyColor;
@@ -506,8 +506,8 @@ public class BaseUnit : MonoBehaviour
     /// </summary>
     private bool Aiming(Vector3 targetPos)
     {
-        Vector3 targetFlat = new Vector3(targetPos.x, 0.0f, targetPos.z);
-        // Using the target's position on the ground plane keeps the turret's yaw level.
+        Vector3 targetFlat = new Vector3(targetPos.x, CenterPoint.transform.position.y, targetPos.z);
+        // Using the target's position at the centre point's height keeps the turret's yaw level.
         Quaternion finalRot = Quaternion.LookRotation(targetFlat - CenterPoint.transform.position);
 
         if (RotateAllAxis && transform != TurretObject)
@@ -549,7 +549,7 @@ public class BaseUnit : MonoBehaviour
             rotation.z = 0.0f;
             TurretObject.rotation = rotation;
 
-            float errorTurretY = Mathf.Abs(TurretObject.rotation.eulerAngles.y - finalRot.eulerAngles.y);
+            float errorTurretY = Mathf.Abs(Mathf.DeltaAngle(TurretObject.rotation.eulerAngles.y, finalRot.eulerAngles.y));
             return (errorTurretY < AngleTolerance);
         }
     }

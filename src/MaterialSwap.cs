@@ -39,6 +39,12 @@ public class MaterialSwap : MonoBehaviour {
         }
     }
 
+    void OnEnable() {
+        // Enabled again after Start: the subscription OnDisable removed is restored.
+        if (meshRenderer != null && GameManager.instance)
+            GameManager.instance.onTactical += SwapMaterial;
+    }
+
     void OnDisable() {
         // Unsubscribing matches the subscribe in Start so a disabled object is not called by
         // onTactical.

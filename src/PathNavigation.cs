@@ -125,11 +125,8 @@ public class PathNavigation : MonoBehaviour
             }
 
             // startingUnits may be shorter than the slot count; the remaining slots start empty.
-            if (startingUnits.Length > i)
+            if (startingUnits.Length > i && startingUnits[i].StartingUnit != null)
             {
-                if (startingUnits[i].StartingUnit == null)
-                {continue;}
-
                 Unit unit = CreateUnit(startingUnits[i].StartingUnit, i);
                 
                 // A StartingHP of zero or less keeps the prefab's own HP.

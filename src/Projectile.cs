@@ -116,9 +116,10 @@ public class Projectile : MonoBehaviour {
 
                 // Ray case to hit something
                 Collider[] targetFound = Physics.OverlapSphere(transform.position, MissileRadius, layerMask);
-                for (int j = 0; j < targetFound.Length; ++j)
+                // One hit a missile, on the first collider found: the explosion reaches the rest.
+                if (targetFound.Length > 0)
                 {
-                    BaseUnit target = targetFound[j].gameObject.GetComponent<BaseUnit>();
+                    BaseUnit target = targetFound[0].gameObject.GetComponent<BaseUnit>();
                     ProjectileHit(target, transform.position);
                     PoolManager.instance.Despawn(transform);
                 }
@@ -129,8 +130,11 @@ public class Projectile : MonoBehaviour {
                 if (colorAlpha >= 0.0f)
                 {
                     startColor.a = endColor.a = colorAlpha -= FadeSpeed * Time.deltaTime;
-                    LineRender.startColor = startColor;
-                    LineRender.endColor = endColor;
+                    if (LineRender != null)
+                    {
+                        LineRender.startColor = startColor;
+                        LineRender.endColor = endColor;
+                    }
                 }
                 else
                 {
@@ -150,18 +154,18 @@ public class Projectile : MonoBehaviour {
     // Put here any action you want the projectile take when it hit something
     private void ProjectileHit(BaseUnit target, Vector3 impactPosition)
     {
-        // With an explosion radius, every BaseUnit within the radius takes falloff damage, and the
-        // direct target gets no separate hit.
+        // With an explosion radius, every BaseUnit within the radius of the impact takes falloff
+        // damage, and the direct target gets no separate hit.
         if (ExplosionRadius > 0)
         {
-            Collider[] targetFound = Physics.OverlapSphere(transform.position, ExplosionRadius, layerMask);
+            Collider[] targetFound = Physics.OverlapSphere(impactPosition, ExplosionRadius, layerMask);
             for(int i = 0; i < targetFound.Length; ++i)
             {
                 BaseUnit compScript = targetFound[i].GetComponent<BaseUnit>();
 
                 if (compScript != null)
                 {
-                    float explosionDamage = ExplosionDamage(calculatedDamage, compScript.transform.position);
+                    float explosionDamage = ExplosionDamage(calculatedDamage, compScript.transform.position, impactPosition);
                     compScript.ApplyDamage(explosionDamage);
                 }
             }
@@ -191,9 +195,9 @@ public class Projectile : MonoBehaviour {
     /// Falloff is linear from the centre. With radius 4 and a distance of 1, the target takes 0.75
     /// of the damage; at or beyond the radius it takes 0.
     /// </summary>
-    private float ExplosionDamage(float calculatedDamage, Vector3 targetPosition)
+    private float ExplosionDamage(float calculatedDamage, Vector3 targetPosition, Vector3 impactPosition)
     {
-        Vector3 vecTarget = (targetPosition - transform.position);
+        Vector3 vecTarget = (targetPosition - impactPosition);
         float currentRange = vecTarget.magnitude;
         float probability = (ExplosionRadius - currentRange) / ExplosionRadius;
         float damage = probability * calculatedDamage;

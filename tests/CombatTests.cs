@@ -187,7 +187,7 @@ namespace Tests
             }
             Assert.True(lit && dark);
             Assert.InRange(windmill.rotation.eulerAngles.y, 40f, 50f);
-            Assert.InRange(radar.rotation.eulerAngles.y, 14f, 20f);
+            Assert.InRange(radar.rotation.eulerAngles.y, 90f, 100f);
             Assert.False(muzzle.gameObject.activeSelf);
             Assert.Equal(PoolManager.instance.transform, muzzle.parent);
 

@@ -25,11 +25,10 @@ namespace Assets.OffenseTD.Core.Gameplay
         {
             while(true)
             {
-                _smoothing = RotationSpeed * Time.deltaTime;
+                _smoothing = RotationSpeed * 0.1f;
                 _toRotate.Rotate(Vector3.up * _smoothing);
-                // Each step turns RotationSpeed times the current frame's deltaTime, ten steps a
-                // second. For example, speed 90 at 60 fps turns 1.5 degrees per step, 15 degrees
-                // per second.
+                // Each step turns a tenth of RotationSpeed, ten steps a second. For example, speed
+                // 90 turns 9 degrees per step, 90 degrees per second.
                 yield return new WaitForSeconds(0.1f);
             }
         }
